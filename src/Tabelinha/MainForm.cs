@@ -425,7 +425,9 @@ namespace TelveTix.Tabelinha
 		/// </summary>
 		private void ResetGrid()
 		{
-			dataGrid1.SetDataBinding(core.DatSet, "Tabelinha");
+			System.Data.DataView view = new System.Data.DataView(core.DatSet.Tables["Tabelinha"]);
+			view.AllowNew = false;
+			dataGrid1.SetDataBinding(view, "");
 		}
 
 		private void MnuFileOpenClick(object sender, System.EventArgs e)
@@ -477,6 +479,7 @@ namespace TelveTix.Tabelinha
 			string warning = null;
 			try {
 				warning = core.AddEntry(DateChoice.Value);
+				ResetGrid();
 			}
 			catch (Exception x)
 			{

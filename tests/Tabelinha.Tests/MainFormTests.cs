@@ -1,0 +1,84 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace TelveTix.Tabelinha.Tests
+{
+	/// <summary>
+	/// The jobs of the window, run through its own controls and menus.
+	/// </summary>
+	public class MainFormTests
+	{
+		private static DataGrid Grid(MainForm form)
+		{
+			return (DataGrid)form.Controls["dataGrid1"];
+		}
+
+		private static void Add(MainForm form, DateTime day)
+		{
+			((DateTimePicker)form.Controls["DateChoice"]).Value = day;
+			((Button)form.Controls["btnAdd"]).PerformClick();
+		}
+
+		[Fact]
+		public void StartShowsTitleWarningAndEmptyGrid()
+		{
+			using (MainForm form = new MainForm()) {
+				Assert.NotNull(form.Icon);
+				// The title reads product and version of the entry assembly, which is the test host here.
+				Assert.EndsWith(" beta 2", form.Text);
+				Assert.Equal("Tabelinha", typeof(MainForm).Assembly.GetCustomAttribute<AssemblyProductAttribute>().Product);
+				Assert.StartsWith("2.0", typeof(MainForm).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion);
+				Assert.Equal(DataModule.WARNING, form.Controls["statBar"].Text);
+				Assert.Equal(0, Grid(form).VisibleRowCount);
+				Assert.Equal(new[] {"CycleSize", "MensesDay", "FertileFrom", "Until", "MensesExpected"},
+					((DataView)Grid(form).DataSource).Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+			}
+		}
+
+		[Fact]
+		public void AddShowsRowInGridAtOnce()
+		{
+			using (MainForm form = new MainForm()) {
+				form.Show();
+				Add(form, new DateTime(2026, 1, 5));
+				Assert.Equal(1, Grid(form).VisibleRowCount);
+				DataView rows = (DataView)Grid(form).DataSource;
+				Assert.Equal(28, rows[0]["CycleSize"]);
+				Assert.Equal(new DateTime(2026, 1, 5), rows[0]["MensesDay"]);
+				Assert.Equal(new DateTime(2026, 1, 12), rows[0]["FertileFrom"]);
+				Assert.Equal(new DateTime(2026, 1, 23), rows[0]["Until"]);
+				Assert.Equal(new DateTime(2026, 2, 2), rows[0]["MensesExpected"]);
+			}
+		}
+
+		[Fact]
+		public void DeleteLastRowLeavesGridAndSaysSo()
+		{
+			using (MainForm form = new MainForm()) {
+				form.Show();
+				Add(form, new DateTime(2026, 1, 5));
+				MenuItem delete = form.Menu.MenuItems[2].MenuItems[0];
+				delete.PerformClick();
+				Assert.Equal(0, Grid(form).VisibleRowCount);
+				Assert.Equal("Last row deleted.", form.Controls["statBar"].Text);
+				delete.PerformClick();
+				Assert.Equal("There exists no row to be deleted.", form.Controls["statBar"].Text);
+			}
+		}
+
+		[Fact]
+		public void ExitClosesUnchangedWindow()
+		{
+			MainForm form = new MainForm();
+			Control statBar = form.Controls["statBar"];
+			form.Show();
+			form.Menu.MenuItems[0].MenuItems[5].PerformClick();
+			Assert.Equal("Exiting...", statBar.Text);
+			Assert.True(form.IsDisposed);
+		}
+	}
+}
