@@ -172,14 +172,15 @@ namespace TelveTix.Tabelinha
 		public void OpenFile()
 		{
 			// Populate a new data set from the file.
-			DatSet = new DataSet();
+			DataSet newSet = new DataSet();
 			XmlReaderSettings settings = new XmlReaderSettings();
 			settings.DtdProcessing = DtdProcessing.Prohibit;
 			settings.XmlResolver = null;
 			using (XmlReader reader = XmlReader.Create(fileName, settings))
 			{
-				DatSet.ReadXml(reader, XmlReadMode.ReadSchema);
+				newSet.ReadXml(reader, XmlReadMode.ReadSchema);
 			}
+			DatSet = newSet;
 			filechanged = false;
 		}
 		#endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using Xunit;
 
 namespace TelveTix.Tabelinha.Tests
@@ -56,6 +57,54 @@ namespace TelveTix.Tabelinha.Tests
 			Assert.Throws<Exception>(() => core.AddEntry(day));
 			Assert.Throws<Exception>(() => core.AddEntry(day.AddDays(-1)));
 			Assert.Equal(1, core.DatSet.Tables["Tabelinha"].Rows.Count);
+		}
+
+		[Fact]
+		public void SavedRowsComeBackThroughOpen()
+		{
+			DataModule core = new DataModule();
+			core.AddEntry(new DateTime(2026, 1, 1));
+			core.AddEntry(new DateTime(2026, 1, 31));
+			core.fileName = Path.GetTempFileName();
+			core.SaveFile();
+			Assert.False(core.FileChanged);
+			Assert.Contains("xs:schema", File.ReadAllText(core.fileName));
+
+			DataModule opened = new DataModule();
+			opened.fileName = core.fileName;
+			opened.AddEntry(new DateTime(2020, 1, 1));
+			opened.OpenFile();
+			File.Delete(core.fileName);
+			Assert.False(opened.FileChanged);
+			Assert.Equal(2, opened.DatSet.Tables["Tabelinha"].Rows.Count);
+			Assert.Equal(new DateTime(2026, 1, 31), LastRow(opened)["MensesDay"]);
+			Assert.Equal(30, LastRow(opened)["CycleSize"]);
+			opened.AddEntry(new DateTime(2026, 3, 2));
+			Assert.Equal(30, LastRow(opened)["CycleSize"]);
+		}
+
+		[Fact]
+		public void OpenOfFileThatIsNoTableThrowsAndKeepsRows()
+		{
+			DataModule core = new DataModule();
+			core.AddEntry(new DateTime(2026, 1, 1));
+			core.fileName = Path.GetTempFileName();
+			File.WriteAllText(core.fileName, "not a table");
+			Assert.ThrowsAny<Exception>(() => core.OpenFile());
+			File.Delete(core.fileName);
+			Assert.Equal(1, core.DatSet.Tables["Tabelinha"].Rows.Count);
+		}
+
+		[Fact]
+		public void NewFileEmptiesTableAndForgetsName()
+		{
+			DataModule core = new DataModule();
+			core.AddEntry(new DateTime(2026, 1, 1));
+			core.fileName = "old.tabelinha";
+			core.NewFile();
+			Assert.Null(core.fileName);
+			Assert.False(core.FileChanged);
+			Assert.Equal(0, core.DatSet.Tables["Tabelinha"].Rows.Count);
 		}
 	}
 }
