@@ -478,7 +478,7 @@ namespace TelveTix.Tabelinha
 			//**-- Handle time and date functions
 			string warning = null;
 			try {
-				warning = core.AddEntry(DateChoice.Value);
+				warning = core.AddEntry(DateChoice.Value.Date);
 				ResetGrid();
 			}
 			catch (Exception x)

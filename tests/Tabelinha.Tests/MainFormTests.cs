@@ -44,7 +44,8 @@ namespace TelveTix.Tabelinha.Tests
 		{
 			using (MainForm form = new MainForm()) {
 				form.Show();
-				Add(form, new DateTime(2026, 1, 5));
+				// The picker holds a time of day too; the table keeps only the date.
+				Add(form, new DateTime(2026, 1, 5, 23, 30, 0));
 				Assert.Equal(1, Grid(form).VisibleRowCount);
 				DataView rows = (DataView)Grid(form).DataSource;
 				Assert.Equal(28, rows[0]["CycleSize"]);
@@ -52,6 +53,9 @@ namespace TelveTix.Tabelinha.Tests
 				Assert.Equal(new DateTime(2026, 1, 12), rows[0]["FertileFrom"]);
 				Assert.Equal(new DateTime(2026, 1, 23), rows[0]["Until"]);
 				Assert.Equal(new DateTime(2026, 2, 2), rows[0]["MensesExpected"]);
+				Add(form, new DateTime(2026, 2, 4, 8, 0, 0));
+				Assert.Equal(2, Grid(form).VisibleRowCount);
+				Assert.Equal(30, ((DataView)Grid(form).DataSource)[1]["CycleSize"]);
 			}
 		}
 
