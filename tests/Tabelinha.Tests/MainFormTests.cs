@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -83,6 +84,19 @@ namespace TelveTix.Tabelinha.Tests
 			form.Menu.MenuItems[0].MenuItems[5].PerformClick();
 			Assert.Equal("Exiting...", statBar.Text);
 			Assert.True(form.IsDisposed);
+		}
+
+		[Fact]
+		public void HelpDocumentsShipBesideProgramAndWebsitesHaveAddresses()
+		{
+			// The test's output folder, where the build copies Tabelinha.exe and its documents.
+			string folder = AppDomain.CurrentDomain.BaseDirectory;
+			foreach (string document in new[] {"READ-ME.txt", "METHOD.txt", "SOFTWARE-LICENSE.txt"})
+				Assert.True(File.Exists(Path.Combine(folder, document)), document);
+			DataModule core = new DataModule();
+			foreach (string site in new[] {"Standard days method", "Original research (PDF)", "Natural family planning",
+				"Quiz", "Natural contraceptive methods", "Tabelinha", "Tabelinha at SourceForge"})
+				Assert.StartsWith("http://", core.GetSite(site));
 		}
 	}
 }
