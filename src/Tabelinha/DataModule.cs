@@ -152,6 +152,7 @@ namespace TelveTix.Tabelinha
 			if (mytable.Rows.Count > 0)
 			{
 				mytable.Rows.RemoveAt(mytable.Rows.Count-1);
+				filechanged = true;
 				return true;
 			}
 			else

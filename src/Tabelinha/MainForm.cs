@@ -338,25 +338,27 @@ namespace TelveTix.Tabelinha
 		    this.ResumeLayout(false);
 		}
 		
-        private void CheckIfFileChanged()
+        /// <summary>Asks to save pending changes; false when the user chose to save and the table is still unsaved</summary>
+        private bool CheckIfFileChanged()
 		{
 			if (core.FileChanged == false) {
 				// Nothing changed since last save.
-				return;
+				return true;
 			}
 			// Ask user if s/he wants to save.
 			DialogResult result = MessageBox.Show(
 				"Table has been modified. Save changes?", "Save pending", 
 				MessageBoxButtons.YesNo, MessageBoxIcon.Question);
             if (result == DialogResult.No)
-			    return;
+			    return true;
             // Save.
             this.MnuSaveAsClick(this, null);
+            return !core.FileChanged;
 		}
 
 		private void MainFormClosing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			CheckIfFileChanged();
+			e.Cancel = !CheckIfFileChanged();
 		}
 
 
@@ -432,7 +434,8 @@ namespace TelveTix.Tabelinha
 
 		private void MnuFileOpenClick(object sender, System.EventArgs e)
 		{
-			CheckIfFileChanged();
+			if (!CheckIfFileChanged())
+				return;
 		//** Open File Event
 			//Handle open file request thru File Dialog box of Windows.Forms
 			OpenFileDialog Openfile = new OpenFileDialog();
@@ -462,7 +465,8 @@ namespace TelveTix.Tabelinha
 
 		private void MnuFileNewClick(object sender, System.EventArgs e)
 		{
-			CheckIfFileChanged();
+			if (!CheckIfFileChanged())
+				return;
 		//** New File Event
 			core.NewFile();
 			statBar.Text = "New file ready.";

@@ -24,6 +24,33 @@ namespace TelveTix.Tabelinha.Tests
 			((Button)form.Controls["btnAdd"]).PerformClick();
 		}
 
+		/// <summary>
+		/// Answers the dialogs that the next step opens, in order: a button to press,
+		/// or a file name to type into a file dialog before its button.
+		/// </summary>
+		private static Timer Answer(params string[] answers)
+		{
+			int next = 0;
+			Timer timer = new Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate {
+				Form dialog = Application.OpenForms.Cast<Form>().Last();
+				if (dialog is MainForm || next == answers.Length)
+					return;
+				if (Path.IsPathRooted(answers[next]))
+					dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = answers[next++];
+				dialog.Controls.OfType<Button>().First(b => b.Text == answers[next]).PerformClick();
+				next++;
+			};
+			timer.Start();
+			return timer;
+		}
+
+		private static string NewFileName()
+		{
+			return Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".tabelinha");
+		}
+
 		[Fact]
 		public void StartShowsTitleWarningAndEmptyGrid()
 		{
@@ -73,6 +100,26 @@ namespace TelveTix.Tabelinha.Tests
 				delete.PerformClick();
 				Assert.Equal("There exists no row to be deleted.", form.Controls["statBar"].Text);
 			}
+		}
+
+		[Fact]
+		public void ChangeAfterSaveAsksToSaveAndCancelledSaveKeepsWindow()
+		{
+			string file = NewFileName();
+			using (MainForm form = new MainForm()) {
+				form.Show();
+				Add(form, new DateTime(2026, 1, 5));
+				using (Answer(file, "Save"))
+					form.Menu.MenuItems[0].MenuItems[3].PerformClick();
+				Assert.Equal("File saved.", form.Controls["statBar"].Text);
+				// Deleting a row is a change too.
+				form.Menu.MenuItems[2].MenuItems[0].PerformClick();
+				using (Answer("Yes", "Cancel"))
+					form.Close();
+				Assert.False(form.IsDisposed);
+				Assert.Equal("Cancel selected.", form.Controls["statBar"].Text);
+			}
+			File.Delete(file);
 		}
 
 		[Fact]
