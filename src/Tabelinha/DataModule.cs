@@ -181,6 +181,8 @@ namespace TelveTix.Tabelinha
 			{
 				newSet.ReadXml(reader, XmlReadMode.ReadSchema);
 			}
+			if (newSet.Tables["Tabelinha"] == null)
+				throw new Exception("File holds no Tabelinha table");
 			DatSet = newSet;
 			filechanged = false;
 		}

@@ -448,6 +448,7 @@ namespace TelveTix.Tabelinha
 
 			if (Openfile.ShowDialog() == DialogResult.OK)
 			{
+				string lastFileName = core.fileName;
 				// Get file name from dialog.
 				core.fileName = Openfile.FileName;
 				try {
@@ -456,6 +457,7 @@ namespace TelveTix.Tabelinha
 				}
 				catch (Exception x)
 				{
+					core.fileName = lastFileName;
 					CommonWinForms.CommonFuncs.ShowError(x, statBar);
 				}
 				this.ResetGrid();

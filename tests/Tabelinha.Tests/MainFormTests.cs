@@ -123,6 +123,30 @@ namespace TelveTix.Tabelinha.Tests
 		}
 
 		[Fact]
+		public void OpenOfFileThatIsNoTableKeepsRowsAndFileName()
+		{
+			string file = NewFileName();
+			string other = NewFileName();
+			File.WriteAllText(other, "<a/>");
+			using (MainForm form = new MainForm()) {
+				form.Show();
+				Add(form, new DateTime(2026, 1, 5));
+				using (Answer(file, "Save"))
+					form.Menu.MenuItems[0].MenuItems[3].PerformClick();
+				using (Answer(other, "Open", "OK"))
+					form.Menu.MenuItems[0].MenuItems[1].PerformClick();
+				Assert.Equal("File holds no Tabelinha table", form.Controls["statBar"].Text);
+				Assert.Equal(1, Grid(form).VisibleRowCount);
+				Assert.EndsWith(Path.GetFileName(file), form.Text);
+				form.Menu.MenuItems[0].MenuItems[2].PerformClick();
+				Assert.Equal("File saved.", form.Controls["statBar"].Text);
+				Assert.Equal("<a/>", File.ReadAllText(other));
+			}
+			File.Delete(file);
+			File.Delete(other);
+		}
+
+		[Fact]
 		public void ExitClosesUnchangedWindow()
 		{
 			MainForm form = new MainForm();
