@@ -22,16 +22,16 @@ namespace TelveTix.Tabelinha
 		private System.Windows.Forms.MenuItem mnuHelpContra;
 		private System.Windows.Forms.MenuItem mnuFileSave;
 		private System.Windows.Forms.MenuItem mnuHelpSFNet;
-		private System.Windows.Forms.MenuItem menuItem3;
-		private System.Windows.Forms.MenuItem menuItem2;
-		private System.Windows.Forms.MenuItem menuItem1;
-		private System.Windows.Forms.MenuItem menuItem6;
+		private System.Windows.Forms.MenuItem mnuHelpTabelinha;
+		private System.Windows.Forms.MenuItem mnuHelpWebsites;
+		private System.Windows.Forms.MenuItem mnuFile;
+		private System.Windows.Forms.MenuItem mnuFileSeparator;
 		private System.Windows.Forms.DateTimePicker DateChoice;
-		private System.Windows.Forms.MenuItem menuItem4;
+		private System.Windows.Forms.MenuItem mnuTable;
 		private System.Windows.Forms.MenuItem mnuHelpFamily;
 		private System.Windows.Forms.MenuItem mnuDeleteLastRow;
 		private System.Windows.Forms.Button btnAdd;
-		private System.Windows.Forms.MenuItem menuItem8;
+		private System.Windows.Forms.MenuItem mnuHelp;
 		private System.Windows.Forms.MenuItem mnuHelpManual;
 		private System.Windows.Forms.MainMenu mainMenu1;
 		private System.Windows.Forms.Label label1;
@@ -83,16 +83,16 @@ namespace TelveTix.Tabelinha
 		    this.label1 = new System.Windows.Forms.Label();
 		    this.mainMenu1 = new System.Windows.Forms.MainMenu();
 		    this.mnuHelpManual = new System.Windows.Forms.MenuItem();
-		    this.menuItem8 = new System.Windows.Forms.MenuItem();
+		    this.mnuHelp = new System.Windows.Forms.MenuItem();
 		    this.btnAdd = new System.Windows.Forms.Button();
 		    this.mnuDeleteLastRow = new System.Windows.Forms.MenuItem();
 		    this.mnuHelpFamily = new System.Windows.Forms.MenuItem();
-		    this.menuItem4 = new System.Windows.Forms.MenuItem();
+		    this.mnuTable = new System.Windows.Forms.MenuItem();
 		    this.DateChoice = new System.Windows.Forms.DateTimePicker();
-		    this.menuItem6 = new System.Windows.Forms.MenuItem();
-		    this.menuItem1 = new System.Windows.Forms.MenuItem();
-		    this.menuItem2 = new System.Windows.Forms.MenuItem();
-		    this.menuItem3 = new System.Windows.Forms.MenuItem();
+		    this.mnuFileSeparator = new System.Windows.Forms.MenuItem();
+		    this.mnuFile = new System.Windows.Forms.MenuItem();
+		    this.mnuHelpWebsites = new System.Windows.Forms.MenuItem();
+		    this.mnuHelpTabelinha = new System.Windows.Forms.MenuItem();
 		    this.mnuHelpSFNet = new System.Windows.Forms.MenuItem();
 		    this.mnuFileSave = new System.Windows.Forms.MenuItem();
 		    this.mnuHelpContra = new System.Windows.Forms.MenuItem();
@@ -137,9 +137,9 @@ namespace TelveTix.Tabelinha
 		    // mainMenu1
 		    // 
 		    this.mainMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-		            this.menuItem1,
-		            this.menuItem8,
-		            this.menuItem4});
+		            this.mnuFile,
+		            this.mnuHelp,
+		            this.mnuTable});
 		    // 
 		    // mnuHelpManual
 		    // 
@@ -147,15 +147,15 @@ namespace TelveTix.Tabelinha
 		    this.mnuHelpManual.Text = "&Manual (read-me)";
 		    this.mnuHelpManual.Click += new System.EventHandler(this.MnuHelpManualClick);
 		    // 
-		    // menuItem8
+		    // mnuHelp
 		    // 
-		    this.menuItem8.Index = 2;
-		    this.menuItem8.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+		    this.mnuHelp.Index = 2;
+		    this.mnuHelp.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 		            this.mnuHelpManual,
 		            this.mnuHelpMethod,
-		            this.menuItem2,
+		            this.mnuHelpWebsites,
 		            this.mnuHelpLicense});
-		    this.menuItem8.Text = "&Help";
+		    this.mnuHelp.Text = "&Help";
 		    // 
 		    // btnAdd
 		    // 
@@ -178,12 +178,12 @@ namespace TelveTix.Tabelinha
 		    this.mnuHelpFamily.Text = "&Natural family planning";
 		    this.mnuHelpFamily.Click += new System.EventHandler(this.MnuHelpFamilyClick);
 		    // 
-		    // menuItem4
+		    // mnuTable
 		    // 
-		    this.menuItem4.Index = 1;
-		    this.menuItem4.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+		    this.mnuTable.Index = 1;
+		    this.mnuTable.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 		            this.mnuDeleteLastRow});
-		    this.menuItem4.Text = "&Table";
+		    this.mnuTable.Text = "&Table";
 		    // 
 		    // DateChoice
 		    // 
@@ -194,42 +194,42 @@ namespace TelveTix.Tabelinha
 		    this.DateChoice.Size = new System.Drawing.Size(224, 20);
 		    this.DateChoice.TabIndex = 5;
 		    // 
-		    // menuItem6
+		    // mnuFileSeparator
 		    // 
-		    this.menuItem6.Index = 4;
-		    this.menuItem6.Text = "-";
+		    this.mnuFileSeparator.Index = 4;
+		    this.mnuFileSeparator.Text = "-";
 		    // 
-		    // menuItem1
+		    // mnuFile
 		    // 
-		    this.menuItem1.Index = 0;
-		    this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+		    this.mnuFile.Index = 0;
+		    this.mnuFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 		            this.mnuFileNew,
 		            this.mnuFileOpen,
 		            this.mnuFileSave,
 		            this.mnuSaveAs,
-		            this.menuItem6,
+		            this.mnuFileSeparator,
 		            this.mnuExit});
-		    this.menuItem1.Text = "&File";
+		    this.mnuFile.Text = "&File";
 		    // 
-		    // menuItem2
+		    // mnuHelpWebsites
 		    // 
-		    this.menuItem2.Index = 2;
-		    this.menuItem2.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+		    this.mnuHelpWebsites.Index = 2;
+		    this.mnuHelpWebsites.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 		            this.mnuHelpFamily,
 		            this.mnuHelpSDM,
 		            this.mnuHelpResearch,
 		            this.mnuHelpQuiz,
 		            this.mnuHelpContra,
-		            this.menuItem3});
-		    this.menuItem2.Text = "&Websites";
+		            this.mnuHelpTabelinha});
+		    this.mnuHelpWebsites.Text = "&Websites";
 		    // 
-		    // menuItem3
+		    // mnuHelpTabelinha
 		    // 
-		    this.menuItem3.Index = 5;
-		    this.menuItem3.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+		    this.mnuHelpTabelinha.Index = 5;
+		    this.mnuHelpTabelinha.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 		            this.mnuHelpDescr,
 		            this.mnuHelpSFNet});
-		    this.menuItem3.Text = "&Tabelinha";
+		    this.mnuHelpTabelinha.Text = "&Tabelinha";
 		    // 
 		    // mnuHelpSFNet
 		    // 
