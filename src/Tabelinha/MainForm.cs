@@ -105,7 +105,7 @@ namespace TelveTix.Tabelinha
 		    this.statBar = new System.Windows.Forms.StatusBar();
 		    this.mnuFileNew = new System.Windows.Forms.MenuItem();
 		    this.mnuFileOpen = new System.Windows.Forms.MenuItem();
-		    ((System.ComponentModel.ISupportInitialize)(this.dataGrid1)).BeginInit();
+		    this.dataGrid1.BeginInit();
 		    this.SuspendLayout();
 		    // 
 		    // mnuHelpQuiz
@@ -258,9 +258,9 @@ namespace TelveTix.Tabelinha
 		    // 
 		    // dataGrid1
 		    // 
-		    this.dataGrid1.Anchor = (System.Windows.Forms.AnchorStyles) ((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+		    this.dataGrid1.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
 		                    | System.Windows.Forms.AnchorStyles.Left)
-		                    | System.Windows.Forms.AnchorStyles.Right));
+		                    | System.Windows.Forms.AnchorStyles.Right);
 		    this.dataGrid1.CaptionText = "Using SDM (Standard Days Method):";
 		    this.dataGrid1.DataMember = "";
 		    this.dataGrid1.HeaderForeColor = System.Drawing.SystemColors.ControlText;
@@ -334,7 +334,7 @@ namespace TelveTix.Tabelinha
 		    this.Name = "MainForm";
 		    this.Text = "Tabelinha 2.0";
 		    this.Closing += new System.ComponentModel.CancelEventHandler(this.MainFormClosing);
-		    ((System.ComponentModel.ISupportInitialize)(this.dataGrid1)).EndInit();
+		    this.dataGrid1.EndInit();
 		    this.ResumeLayout(false);
 		}
 		
