@@ -56,7 +56,7 @@ namespace TelveTix.Tabelinha
 			SetWindowTitle();
 
 			// Set initial message in StatusBar:
-			statBar.Text = "Dear user, you MUST study the risks involved in using this method.";
+			statBar.Text = DataModule.WARNING;
 		}
 
 		private void SetWindowTitle() {
@@ -381,8 +381,7 @@ namespace TelveTix.Tabelinha
 			SaveFileDialog Savefile = new SaveFileDialog();
 
 			// Set initial filters ...
-			Savefile.Filter = 	 "tabelinha files (*.tabelinha)|*.tabelinha" +
-								"|All files (*.*)|*.*";
+			Savefile.Filter = DataModule.FILEFILTERS;
 			Savefile.FilterIndex = 1;
 			
 			// set initial filename from previous run
@@ -441,8 +440,7 @@ namespace TelveTix.Tabelinha
 			OpenFileDialog Openfile = new OpenFileDialog();
 			
 			// Set filters
-			Openfile.Filter = "tabelinha files (*.tabelinha)|*.tabelinha" +
-				"|All files (*.*)|*.*";
+			Openfile.Filter = DataModule.FILEFILTERS;
 			Openfile.FilterIndex = 1;
 			Openfile.RestoreDirectory = true;
 
