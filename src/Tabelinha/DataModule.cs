@@ -110,7 +110,7 @@ namespace TelveTix.Tabelinha
 				DateTime past = (DateTime)myrow["MensesDay"];
 				if (MensesDay.CompareTo(past) <= 0) // a negative because it is earlier
 					throw new Exception("Menses date must be later than last entry");
-				// the difference (latest cycle) explains step 3 Cycle Size
+				// the difference (latest cycle) explains Cycle Size
 				TimeSpan diff = MensesDay.Subtract(past);
 				cycleHistory[2] = diff.Days;
 				cycleHistory[1] = (int)mytable.Rows[mytable.Rows.Count-1]["CycleSize"];
